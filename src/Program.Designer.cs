@@ -1,0 +1,15 @@
+using System;
+using System.Windows.Forms;
+
+namespace CHome_Tweaker {
+    static class Program {
+        /// <summary>
+        /// Главная точка входа для приложения.
+        /// </summary>
+        [MTAThread]
+        static void Main() {
+            Application.Run(new Form1());
+        }
+    }
+
+}
