@@ -1,0 +1,125 @@
+using System;
+using System.IO;
+using System.Reflection;
+using System.Windows.Forms;
+using Microsoft.Win32;
+using Xunit;
+
+namespace CHome_Tweaker {
+    public class Form1Tests {
+        private static readonly string AppDir = Path.GetDirectoryName(typeof(Form1).Assembly.Location);
+        private const BindingFlags Hidden = BindingFlags.NonPublic | BindingFlags.Instance;
+
+        public Form1Tests() {
+            Registry.LocalMachine.DeleteSubKeyTree(@"SOFTWARE\Microsoft\CHome", false);
+            Registry.LocalMachine.DeleteSubKeyTree(@"Security\CHome", false);
+            PhoneRegistry.Lay();
+        }
+
+        private static T Get<T>(Form1 form, string name) {
+            return (T)typeof(Form1).GetField(name, Hidden).GetValue(form);
+        }
+
+        // Raises the form's Load event, as showing it would, on a form that isn't shown.
+        private static Form1 Loaded() {
+            Form1 form = new Form1();
+            typeof(Form).GetMethod("OnLoad", Hidden).Invoke(form, new object[] { EventArgs.Empty });
+            return form;
+        }
+
+        // Runs the action and returns the text of the message box it shows, closing the box. DoEvents
+        // first takes up the quit that an earlier Application.Exit() left queued, which would end
+        // the box at once.
+        private static string MessageOf(Action action) {
+            string text = null;
+            Timer timer = new Timer();
+            timer.Interval = 100;
+            timer.Tick += delegate {
+                foreach (Form box in Application.OpenForms) {
+                    if (box.GetType().Name != "MessageBoxForm") continue;
+                    text = box.GetType().GetField("msgbox_text", Hidden).GetValue(box).ToString();
+                    timer.Stop();
+                    box.Close();
+                    break;
+                }
+            };
+            timer.Start();
+            Application.DoEvents();
+            action();
+            timer.Dispose();
+            return text;
+        }
+
+        private static string[] Shown(ListView lv) {
+            string[] texts = new string[lv.Items.Count];
+            for (int i = 0; i < texts.Length; i++) texts[i] = (lv.Items[i].Checked ? "+" : "-") + lv.Items[i].Text;
+            return texts;
+        }
+
+        [Fact]
+        public void LanguageComesFromCurLangAndFallsBackTo1033() {
+            Registry.CurrentUser.CreateSubKey("MUI").SetValue("CurLang", "1049");
+            Form1 form = Loaded();
+            Assert.Equal("Настройки CHome", form.Text);
+            Assert.Equal("Применить", Get<MenuItem>(form, "menuItemApply").Text);
+            Assert.Equal("Общие страницы", Get<MenuItem>(form, "menuItemCommonPages").Text);
+            Assert.Equal("Страницы:", Get<Label>(form, "label1").Text);
+            Assert.Equal("Главная", Get<ListView>(form, "listView1").Items[0].Text);
+
+            Registry.CurrentUser.CreateSubKey("MUI").SetValue("CurLang", "1031");
+            form = Loaded();
+            Assert.Equal("CHome Settings", form.Text);
+            Assert.Equal("Settings Pages", Get<MenuItem>(form, "menuItemSettingsPages").Text);
+            Assert.Equal("Home", Get<ListView>(form, "listView1").Items[0].Text);
+        }
+
+        [Fact]
+        public void CommonPagesFollowPluginsWithNamesChecksAndIcons() {
+            ListView listView1 = Get<ListView>(Loaded(), "listView1");
+            Assert.Equal(new[] { "+Home", "+Messages", "+Weather forecast", "-Calendar", "+Photos" }, Shown(listView1));
+            Assert.Equal(5, listView1.SmallImageList.Images.Count);
+            for (int i = 0; i < 5; i++) Assert.Equal(i, listView1.Items[i].ImageIndex);
+        }
+
+        [Fact]
+        public void SwitchBringsTheOtherListToTheFront() {
+            Form1 form = Loaded();
+            MenuItem common = Get<MenuItem>(form, "menuItemCommonPages"), settings = Get<MenuItem>(form, "menuItemSettingsPages");
+            settings.PerformClick();
+            Assert.True(settings.Checked);
+            Assert.False(common.Checked);
+            Assert.Equal(0, form.Controls.GetChildIndex(Get<ListView>(form, "listView2")));
+            common.PerformClick();
+            Assert.True(common.Checked);
+            Assert.False(settings.Checked);
+            Assert.Equal(0, form.Controls.GetChildIndex(Get<ListView>(form, "listView1")));
+        }
+
+        [Fact]
+        public void StartIsRefusedWithoutItsDataOrPages() {
+            Registry.LocalMachine.CreateSubKey(@"SOFTWARE\Microsoft\CHome").DeleteValue("Plugins");
+            Assert.Equal("CHome isn't installed. Program will be closed.", MessageOf(() => Loaded()));
+            PhoneRegistry.Lay();
+
+            foreach (string name in new[] { "CHomeSettings.xml", "CHomeSettingsImgs.dat" }) {
+                string path = Path.Combine(AppDir, name);
+                File.Move(path, path + ".away");
+                try {
+                    Assert.Equal(name + " hasn't been found. Program will be closed.", MessageOf(() => Loaded()));
+                }
+                finally {
+                    File.Move(path + ".away", path);
+                }
+            }
+
+            string xmlPath = Path.Combine(AppDir, "CHomeSettings.xml"), xml = File.ReadAllText(xmlPath);
+            File.WriteAllText(xmlPath, xml.Replace("ver=\"1.1\"", "ver=\"1.0\""));
+            try {
+                Assert.Equal("The version of CHomeSettings.xml isn't supported", MessageOf(() => Loaded()));
+            }
+            finally {
+                File.WriteAllText(xmlPath, xml);
+            }
+        }
+    }
+}
