@@ -259,7 +259,7 @@ namespace CHome_Tweaker {
                                 // fullC means an enabled page. It is set only when a registry
                                 // subkey matches the raw name, so an unknown name without the "d"
                                 // prefix stays unchecked.
-                                if (name == csettings[i]) {
+                                if (string.Equals(name, csettings[i], StringComparison.OrdinalIgnoreCase)) {
                                     fullC = true;
                                     break;
                                 }
@@ -270,12 +270,9 @@ namespace CHome_Tweaker {
                             }
                             else {
                                 sRegKey = sRegKey.CreateSubKey(csettings[i].Substring(1));
-                                setting = sRegKey.GetValue("TEXT1", csettings[i]).ToString().Substring(1);
+                                setting = sRegKey.GetValue("TEXT1", csettings[i].Substring(1)).ToString();
                                 setC = true;
                             }
-                            // This re-read overrides both branches above. Any "d" stripping done
-                            // on the previous lines is lost.
-                            setting = sRegKey.GetValue("TEXT1", csettings[i]).ToString();
                             sRegKey.Close();
                             if (!isQVGA) imageList2.Images.Add(GetImage(reader, imageFrom, imageTo));
                             else imageList4.Images.Add(GetImage(reader, imageFrom, imageTo));

@@ -82,6 +82,12 @@ namespace CHome_Tweaker {
         }
 
         [Fact]
+        public void SettingsPagesTakeNamesAndChecksFromTheXmlOrTheirSubkeys() {
+            // Pages: Clock;dSound;Wifi;dBluetooth;dVpn, where only Clock and Sound are in the XML.
+            Assert.Equal(new[] { "+Clock", "-Sound", "+Wireless", "-Bluetooth radio", "-Vpn" }, Shown(Get<ListView>(Loaded(), "listView2")));
+        }
+
+        [Fact]
         public void SwitchBringsTheOtherListToTheFront() {
             Form1 form = Loaded();
             MenuItem common = Get<MenuItem>(form, "menuItemCommonPages"), settings = Get<MenuItem>(form, "menuItemSettingsPages");
