@@ -355,10 +355,6 @@ namespace CHome_Tweaker {
             lv.Items.Insert(fi, item1);
             lv.Items[fi - 1].Focused = true;
             lv.Items[fi - 1].Selected = true;
-            // Moving an item toggles its check state. The arrow key also reaches the list view,
-            // which this compensates for, so keep these lines together with the key handling.
-            if (lv.Items[fi - 1].Checked) lv.Items[fi - 1].Checked = false;
-            else lv.Items[fi - 1].Checked = true;
         }
 
         /// <summary>
@@ -372,8 +368,6 @@ namespace CHome_Tweaker {
             lv.Items.Insert(fi + 1, item1);
             lv.Items[fi + 1].Focused = true;
             lv.Items[fi + 1].Selected = true;
-            if (lv.Items[fi + 1].Checked) lv.Items[fi + 1].Checked = false;
-            else lv.Items[fi + 1].Checked = true;
         }
 
         private void listView1_KeyDown(object sender, KeyEventArgs e) {

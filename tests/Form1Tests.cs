@@ -50,6 +50,10 @@ namespace CHome_Tweaker {
             return text;
         }
 
+        private static void Press(ListView lv, Keys key) {
+            typeof(Control).GetMethod("OnKeyDown", Hidden).Invoke(lv, new object[] { new KeyEventArgs(key) });
+        }
+
         private static string[] Shown(ListView lv) {
             string[] texts = new string[lv.Items.Count];
             for (int i = 0; i < texts.Length; i++) texts[i] = (lv.Items[i].Checked ? "+" : "-") + lv.Items[i].Text;
@@ -85,6 +89,22 @@ namespace CHome_Tweaker {
         public void SettingsPagesTakeNamesAndChecksFromTheXmlOrTheirSubkeys() {
             // Pages: Clock;dSound;Wifi;dBluetooth;dVpn, where only Clock and Sound are in the XML.
             Assert.Equal(new[] { "+Clock", "-Sound", "+Wireless", "-Bluetooth radio", "-Vpn" }, Shown(Get<ListView>(Loaded(), "listView2")));
+        }
+
+        [Fact]
+        public void LeftAndRightMoveTheFocusedPageAndKeepEveryCheck() {
+            ListView listView1 = Get<ListView>(Loaded(), "listView1");
+            string[] loaded = Shown(listView1);
+            listView1.Items[3].Focused = true;
+            Press(listView1, Keys.Right);
+            Assert.Equal(new[] { "+Home", "+Messages", "+Weather forecast", "+Photos", "-Calendar" }, Shown(listView1));
+            Press(listView1, Keys.Right);
+            Assert.Equal("-Calendar", Shown(listView1)[4]);
+            Press(listView1, Keys.Left);
+            Assert.Equal(loaded, Shown(listView1));
+            listView1.Items[0].Focused = true;
+            Press(listView1, Keys.Left);
+            Assert.Equal(loaded, Shown(listView1));
         }
 
         [Fact]
