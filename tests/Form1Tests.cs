@@ -60,6 +60,19 @@ namespace CHome_Tweaker {
             return texts;
         }
 
+        // What Apply writes: both copies of Plugins and Pages, then each page's Disabled.
+        private static string Written() {
+            string written = "";
+            foreach (string path in new[] { @"SOFTWARE\Microsoft\CHome", @"Security\CHome\DefaultSettings" }) {
+                RegistryKey key = Registry.LocalMachine.OpenSubKey(path);
+                if (key != null) written += key.GetValue("Plugins") + " " + key.OpenSubKey("Settings").GetValue("Pages") + " ";
+            }
+            foreach (string page in new[] { "Home", "Messages", "Weather", "Calendar", "Photos" }) {
+                written += page + "=" + Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Microsoft\CHome\" + page).GetValue("Disabled") + " ";
+            }
+            return written.Trim();
+        }
+
         [Fact]
         public void LanguageComesFromCurLangAndFallsBackTo1033() {
             Registry.CurrentUser.CreateSubKey("MUI").SetValue("CurLang", "1049");
@@ -119,6 +132,36 @@ namespace CHome_Tweaker {
             Assert.True(common.Checked);
             Assert.False(settings.Checked);
             Assert.Equal(0, form.Controls.GetChildIndex(Get<ListView>(form, "listView1")));
+        }
+
+        [Fact]
+        public void ApplyWritesTheOrderAndChecksOfBothLists() {
+            Form1 form = Loaded();
+            ListView listView1 = Get<ListView>(form, "listView1"), listView2 = Get<ListView>(form, "listView2");
+            listView1.Items[0].Checked = false;
+            listView1.Items[3].Checked = true;
+            listView1.Items[1].Focused = true;
+            Press(listView1, Keys.Right);
+            foreach (ListViewItem item in listView2.Items) item.Checked = item.Text != "Wireless";
+            Get<MenuItem>(form, "menuItemApply").PerformClick();
+            Assert.Equal("Home;Weather;Messages;Calendar;Photos Clock;Sound;dWifi;Bluetooth;Vpn"
+                + " Home;Weather;Messages;Calendar;Photos Clock;Sound;dWifi;Bluetooth;Vpn"
+                + " Home=1 Messages=0 Weather=0 Calendar=0 Photos=0", Written());
+        }
+
+        [Fact]
+        public void ApplyIsRefusedWithAListAllUncheckedAndCancelWritesNothing() {
+            string loaded = Written();
+            Form1 form = Loaded();
+            foreach (ListViewItem item in Get<ListView>(form, "listView2").Items) item.Checked = false;
+            Assert.Equal("At least one item must be checked!", MessageOf(() => Get<MenuItem>(form, "menuItemApply").PerformClick()));
+            Assert.Equal(loaded, Written());
+            Assert.True(Get<MenuItem>(form, "menuItemSwitch").Enabled);
+            Assert.True(Get<MenuItem>(form, "menuItemAction").Enabled);
+
+            Get<ListView>(form, "listView1").Items[0].Checked = false;
+            Get<MenuItem>(form, "menuItemCancel").PerformClick();
+            Assert.Equal(loaded, Written());
         }
 
         [Fact]
