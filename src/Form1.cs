@@ -233,7 +233,7 @@ namespace CHome_Tweaker {
                 XmlNode sPagesNode = sett.SelectSingleNode("SettingsPages");
                 RegistryKey sRegKey = Registry.LocalMachine;
                 sRegKey = sRegKey.CreateSubKey(@"SOFTWARE\Microsoft\CHome\Settings");
-                string[] csettings = sRegKey.GetValue("Pages", "").ToString().Split(';');
+                string[] csettings = sRegKey.GetValue("Pages", "").ToString().Split(new char[] { ';' }, StringSplitOptions.RemoveEmptyEntries);
                 sRegKey.Close();
                 for (int i = 0; i < csettings.Length; i++) {
                     bool fullC, setC;
@@ -248,28 +248,27 @@ namespace CHome_Tweaker {
                     catch { }
                     string setting;
                     if (tempNode == null) {
-                        // If csettings[i] is empty, which happens with an empty Pages value,
-                        // Substring(1) throws.
                         tempNode = sPagesNode.SelectSingleNode(csettings[i].Substring(1));
                         if (tempNode == null) {
                             sRegKey = Registry.LocalMachine;
                             sRegKey = sRegKey.CreateSubKey(@"SOFTWARE\Microsoft\CHome\Settings");
                             string[] detSet = sRegKey.GetSubKeyNames();
+                            sRegKey.Close();
                             foreach (var name in detSet) {
-                                // fullC means an enabled page. It is set only when a registry
-                                // subkey matches the raw name, so an unknown name without the "d"
-                                // prefix stays unchecked.
+                                // fullC means an enabled page: a registry subkey matches the raw
+                                // name, or the name has no "d" prefix.
                                 if (string.Equals(name, csettings[i], StringComparison.OrdinalIgnoreCase)) {
                                     fullC = true;
                                     break;
                                 }
                             }
+                            if (csettings[i][0] != 'd') fullC = true;
                             if (fullC) {
-                                sRegKey = sRegKey.CreateSubKey(csettings[i]);
+                                sRegKey = Registry.LocalMachine.CreateSubKey(@"SOFTWARE\Microsoft\CHome\Settings\" + csettings[i]);
                                 setting = sRegKey.GetValue("TEXT1", csettings[i]).ToString();
                             }
                             else {
-                                sRegKey = sRegKey.CreateSubKey(csettings[i].Substring(1));
+                                sRegKey = Registry.LocalMachine.CreateSubKey(@"SOFTWARE\Microsoft\CHome\Settings\" + csettings[i].Substring(1));
                                 setting = sRegKey.GetValue("TEXT1", csettings[i].Substring(1)).ToString();
                                 setC = true;
                             }
@@ -306,8 +305,10 @@ namespace CHome_Tweaker {
                     listView2.Items[i].ImageIndex = i;
                     if (fullC) listView2.Items[i].Checked = true;
                 }
-                listView2.Items[0].Focused = true;
-                listView2.Items[0].Selected = true;
+                if (listView2.Items.Count > 0) {
+                    listView2.Items[0].Focused = true;
+                    listView2.Items[0].Selected = true;
+                }
                 reader.Close();
             }
             else {
@@ -319,7 +320,7 @@ namespace CHome_Tweaker {
         /// <summary>
         /// Reads bytes [from, to) of the image file into a bitmap. For example, from 0 and to 828
         /// reads 828 bytes starting at offset 0. Any failure shows a message and exits, returning
-        /// null to the caller.
+        /// an empty bitmap, so that the caller's image list takes it.
         /// </summary>
         private Image GetImage(Stream reader, int from, int to){
             try{
@@ -339,7 +340,7 @@ namespace CHome_Tweaker {
                 Cursor.Current = Cursors.Default;
                 MessageBox.Show("Loading one of images is failed. Program will be closed.", "Warning", MessageBoxButtons.OK, MessageBoxIcon.Error, MessageBoxDefaultButton.Button1);
                 Application.Exit();
-                return null;
+                return new Bitmap(1, 1);
             }
         }
 
@@ -379,6 +380,8 @@ namespace CHome_Tweaker {
         }
 
         private void listView2_KeyDown(object sender, KeyEventArgs e) {
+            // An empty Pages value leaves this list empty, with no focused item.
+            if (listView2.FocusedItem == null) return;
             int fi = listView2.FocusedItem.Index;
             if (e.KeyCode == Keys.Right && fi != listView2.Items.Count - 1) MoveItemRight(listView2, fi);
             if (e.KeyCode == Keys.Left && fi != 0) MoveItemLeft(listView2, fi);

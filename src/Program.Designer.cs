@@ -6,7 +6,7 @@ namespace CHome_Tweaker {
         /// <summary>
         /// Главная точка входа для приложения.
         /// </summary>
-        [MTAThread]
+        [STAThread]
         static void Main() {
             Application.Run(new Form1());
         }

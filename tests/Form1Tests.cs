@@ -100,8 +100,19 @@ namespace CHome_Tweaker {
 
         [Fact]
         public void SettingsPagesTakeNamesAndChecksFromTheXmlOrTheirSubkeys() {
-            // Pages: Clock;dSound;Wifi;dBluetooth;dVpn, where only Clock and Sound are in the XML.
-            Assert.Equal(new[] { "+Clock", "-Sound", "+Wireless", "-Bluetooth radio", "-Vpn" }, Shown(Get<ListView>(Loaded(), "listView2")));
+            // Pages: Clock;dSound;Wifi;dBluetooth;dVpn, where only Clock and Sound are in the XML;
+            // Nfc has neither an entry there nor a subkey.
+            RegistryKey settings = Registry.LocalMachine.CreateSubKey(@"SOFTWARE\Microsoft\CHome\Settings");
+            settings.SetValue("Pages", settings.GetValue("Pages") + ";Nfc");
+            Assert.Equal(new[] { "+Clock", "-Sound", "+Wireless", "-Bluetooth radio", "-Vpn", "+Nfc" }, Shown(Get<ListView>(Loaded(), "listView2")));
+            Assert.Null(Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Microsoft\CHome\Settings\fc"));
+
+            // An empty Pages value leaves the list empty and the common pages shown.
+            Registry.LocalMachine.CreateSubKey(@"SOFTWARE\Microsoft\CHome\Settings").SetValue("Pages", "");
+            Form1 form = Loaded();
+            Assert.Empty(Get<ListView>(form, "listView2").Items);
+            Press(Get<ListView>(form, "listView2"), Keys.Right);
+            Assert.Equal(5, Get<ListView>(form, "listView1").Items.Count);
         }
 
         [Fact]
