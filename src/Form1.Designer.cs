@@ -55,12 +55,12 @@ namespace CHome_Tweaker {
             // 
             this.menuItemCommonPages.Checked = true;
             this.menuItemCommonPages.Text = "Common Pages";
-            this.menuItemCommonPages.Click += new System.EventHandler(this.menuItem4_Click);
+            this.menuItemCommonPages.Click += new System.EventHandler(this.menuItemCommonPages_Click);
             // 
             // menuItemSettingsPages
             // 
             this.menuItemSettingsPages.Text = "Settings Pages";
-            this.menuItemSettingsPages.Click += new System.EventHandler(this.menuItem3_Click);
+            this.menuItemSettingsPages.Click += new System.EventHandler(this.menuItemSettingsPages_Click);
             // 
             // menuItemAction
             // 

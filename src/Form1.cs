@@ -108,14 +108,14 @@ namespace CHome_Tweaker {
             Application.Exit();
         }
 
-        private void menuItem4_Click(object sender, EventArgs e) {
+        private void menuItemCommonPages_Click(object sender, EventArgs e) {
             menuItemCommonPages.Checked = true;
             menuItemSettingsPages.Checked = false;
             listView1.BringToFront();
             listView1.Focus();
         }
 
-        private void menuItem3_Click(object sender, EventArgs e) {
+        private void menuItemSettingsPages_Click(object sender, EventArgs e) {
             menuItemCommonPages.Checked = false;
             menuItemSettingsPages.Checked = true;
             listView2.BringToFront();
