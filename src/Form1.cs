@@ -135,13 +135,13 @@ namespace CHome_Tweaker {
                 listView2.Font = new Font("Tahoma", 10F, FontStyle.Regular);
             }
 
-            RegistryKey maskRegKey = Registry.CurrentUser;
-            maskRegKey = maskRegKey.CreateSubKey("MUI");
+            RegistryKey muiRegKey = Registry.CurrentUser;
+            muiRegKey = muiRegKey.CreateSubKey("MUI");
             // Falls back to 1033 when CurLang is absent. Below, it also falls back to 1033 when
             // the XML has no l<lang> node. That fallback node itself must exist, or
             // tmui.Attributes throws.
-            currentMUI = maskRegKey.GetValue("CurLang", "1033").ToString();
-            maskRegKey.Close();
+            currentMUI = muiRegKey.GetValue("CurLang", "1033").ToString();
+            muiRegKey.Close();
 
             string xmlPath = AppDir + "\\CHomeSettings.xml";
             if (!File.Exists(xmlPath)) {
@@ -179,7 +179,7 @@ namespace CHome_Tweaker {
             menuItemCommonPages.Text = tmui.Attributes["CommonPages"].Value;
             label1.Text = tmui.Attributes["Pages"].Value;
 
-            XmlNode uncomPages = sett.SelectSingleNode("CHomePages");
+            XmlNode cHomePagesNode = sett.SelectSingleNode("CHomePages");
 
             RegistryKey regKey = Registry.LocalMachine;
             regKey = regKey.CreateSubKey(@"SOFTWARE\Microsoft\CHome");
@@ -191,7 +191,7 @@ namespace CHome_Tweaker {
                 Stream reader = File.Open(AppDir + "\\CHomeSettingsImgs.dat", FileMode.Open);
                 RegistryKey[] keys = new RegistryKey[currentPlugins.Length];
                 for (int i = 0; i < currentPlugins.Length; i++) {
-                    XmlNode tempNode = uncomPages.SelectSingleNode(currentPlugins[i]);
+                    XmlNode tempNode = cHomePagesNode.SelectSingleNode(currentPlugins[i]);
                     string loc;
                     if (tempNode == null) {
                         RegistryKey nRegKey = Registry.LocalMachine;
@@ -252,9 +252,9 @@ namespace CHome_Tweaker {
                         if (tempNode == null) {
                             sRegKey = Registry.LocalMachine;
                             sRegKey = sRegKey.CreateSubKey(@"SOFTWARE\Microsoft\CHome\Settings");
-                            string[] detSet = sRegKey.GetSubKeyNames();
+                            string[] subKeyNames = sRegKey.GetSubKeyNames();
                             sRegKey.Close();
-                            foreach (var name in detSet) {
+                            foreach (var name in subKeyNames) {
                                 // fullC means an enabled page: a registry subkey matches the raw
                                 // name, or the name has no "d" prefix.
                                 if (string.Equals(name, csettings[i], StringComparison.OrdinalIgnoreCase)) {
