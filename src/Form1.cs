@@ -168,7 +168,7 @@ namespace CHome_Tweaker {
             XmlNode muis = sett.SelectSingleNode("mui"), tmui = muis.SelectSingleNode("l" + currentMUI);
             if(tmui == null){
                 currentMUI = "1033";
-                tmui = sett.SelectSingleNode("mui").SelectSingleNode("l" + currentMUI); 
+                tmui = muis.SelectSingleNode("l" + currentMUI);
             }
             this.Text = tmui.Attributes["Title"].Value;
             menuItemAction.Text = tmui.Attributes["Action"].Value;
