@@ -236,8 +236,8 @@ namespace CHome_Tweaker {
                 string[] csettings = sRegKey.GetValue("Pages", "").ToString().Split(new char[] { ';' }, StringSplitOptions.RemoveEmptyEntries);
                 sRegKey.Close();
                 for (int i = 0; i < csettings.Length; i++) {
-                    bool fullC, setC;
-                    fullC = setC = false;
+                    bool enabled, prefixed;
+                    enabled = prefixed = false;
                     XmlNode tempNode = null;
                     try {
                         // A settings entry can start with "d" to mark it disabled, as written on
@@ -255,22 +255,22 @@ namespace CHome_Tweaker {
                             string[] subKeyNames = sRegKey.GetSubKeyNames();
                             sRegKey.Close();
                             foreach (var name in subKeyNames) {
-                                // fullC means an enabled page: a registry subkey matches the raw
+                                // The page is enabled when a registry subkey matches the raw
                                 // name, or the name has no "d" prefix.
                                 if (string.Equals(name, csettings[i], StringComparison.OrdinalIgnoreCase)) {
-                                    fullC = true;
+                                    enabled = true;
                                     break;
                                 }
                             }
-                            if (csettings[i][0] != 'd') fullC = true;
-                            if (fullC) {
+                            if (csettings[i][0] != 'd') enabled = true;
+                            if (enabled) {
                                 sRegKey = Registry.LocalMachine.CreateSubKey(@"SOFTWARE\Microsoft\CHome\Settings\" + csettings[i]);
                                 setting = sRegKey.GetValue("TEXT1", csettings[i]).ToString();
                             }
                             else {
                                 sRegKey = Registry.LocalMachine.CreateSubKey(@"SOFTWARE\Microsoft\CHome\Settings\" + csettings[i].Substring(1));
                                 setting = sRegKey.GetValue("TEXT1", csettings[i].Substring(1)).ToString();
-                                setC = true;
+                                prefixed = true;
                             }
                             sRegKey.Close();
                             if (!isQVGA) imageList2.Images.Add(GetImage(reader, imageFrom, imageTo));
@@ -280,20 +280,20 @@ namespace CHome_Tweaker {
                             setting = tempNode.SelectSingleNode("descr").SelectSingleNode("l" + currentMUI).Attributes["t"].Value;
                             if (!isQVGA) imageList2.Images.Add(GetImage(reader, Int32.Parse(tempNode.SelectSingleNode("img").SelectSingleNode("small").Attributes["f"].Value), Int32.Parse(tempNode.SelectSingleNode("img").SelectSingleNode("small").Attributes["t"].Value)));
                             else imageList4.Images.Add(GetImage(reader, Int32.Parse(tempNode.SelectSingleNode("img").SelectSingleNode("big").Attributes["f"].Value), Int32.Parse(tempNode.SelectSingleNode("img").SelectSingleNode("big").Attributes["t"].Value)));
-                            // setC marks that the stored name carried the "d" prefix, so the table
+                            // prefixed marks that the stored name carried the "d" prefix, so the table
                             // keeps the name without it. On apply the prefix is added back only
                             // for unchecked items.
-                            setC = true;
+                            prefixed = true;
                         }
                     }
                     else {
                         setting = tempNode.SelectSingleNode("descr").SelectSingleNode("l" + currentMUI).Attributes["t"].Value;
                         if (!isQVGA) imageList2.Images.Add(GetImage(reader, Int32.Parse(tempNode.SelectSingleNode("img").SelectSingleNode("small").Attributes["f"].Value), Int32.Parse(tempNode.SelectSingleNode("img").SelectSingleNode("small").Attributes["t"].Value)));
                         else imageList4.Images.Add(GetImage(reader, Int32.Parse(tempNode.SelectSingleNode("img").SelectSingleNode("big").Attributes["f"].Value), Int32.Parse(tempNode.SelectSingleNode("img").SelectSingleNode("big").Attributes["t"].Value)));
-                        fullC = true;
+                        enabled = true;
                     }
                     // Same key rule as cHomeTable: duplicate display names throw on Add.
-                    if (setC) settingsTable.Add(setting, csettings[i].Substring(1));
+                    if (prefixed) settingsTable.Add(setting, csettings[i].Substring(1));
                     else settingsTable.Add(setting, csettings[i]);
                     ListViewItem newItemS = new ListViewItem();
                     newItemS.Text = setting;
@@ -303,7 +303,7 @@ namespace CHome_Tweaker {
                     // As with listView1, item i and image i are added in the same pass, which
                     // keeps ImageIndex i valid.
                     listView2.Items[i].ImageIndex = i;
-                    if (fullC) listView2.Items[i].Checked = true;
+                    if (enabled) listView2.Items[i].Checked = true;
                 }
                 if (listView2.Items.Count > 0) {
                     listView2.Items[0].Focused = true;
