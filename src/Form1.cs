@@ -189,7 +189,6 @@ namespace CHome_Tweaker {
             // less is treated as CHome not being installed.
             if (currentPlugins.Length > 1) {
                 Stream reader = File.Open(AppDir + "\\CHomeSettingsImgs.dat", FileMode.Open);
-                RegistryKey[] keys = new RegistryKey[currentPlugins.Length];
                 for (int i = 0; i < currentPlugins.Length; i++) {
                     XmlNode tempNode = cHomePagesNode.SelectSingleNode(currentPlugins[i]);
                     string loc;
@@ -219,12 +218,11 @@ namespace CHome_Tweaker {
                     listView1.Items[i].ImageIndex = i;
                     listView1.Items[i].BackColor = Color.White;
                     listView1.Items[i].ForeColor = Color.Black;
-                    keys[i] = Registry.LocalMachine;
-                    keys[i] = keys[i].CreateSubKey(@"SOFTWARE\Microsoft\CHome\" + currentPlugins[i]);
-                    if (keys[i].GetValue("Disabled", "0").ToString() == "0") {
+                    RegistryKey key = Registry.LocalMachine.CreateSubKey(@"SOFTWARE\Microsoft\CHome\" + currentPlugins[i]);
+                    if (key.GetValue("Disabled", "0").ToString() == "0") {
                         listView1.Items[listView1.Items.Count - 1].Checked = true;
                     }
-                    keys[i].Close();
+                    key.Close();
 
                 }
                 listView1.Items[0].Focused = true;
